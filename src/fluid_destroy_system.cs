@@ -57,6 +57,18 @@ public partial class fluid_destroy_system : global::Unity.Entities.SystemBase
             {
             }
 
+            public static void Invoke(ref global::Unity.Entities.ArchetypeChunkIterator archetypeChunkIterator, global::System.IntPtr jobPtr)
+            {
+                var functionPointer = GetFunctionPointer();
+                if (functionPointer != global::System.IntPtr.Zero)
+                {
+                    global::System.Runtime.InteropServices.Marshal.GetDelegateForFunctionPointer<global::fluid_destroy_system.fluid_destroy_system_Job.JobBatchRunHandler>(functionPointer)(ref archetypeChunkIterator, jobPtr);
+                    return;
+                }
+
+                global::fluid_destroy_system.fluid_destroy_system_Job.ExecuteBatchEntry(ref archetypeChunkIterator, jobPtr);
+            }
+
             /// <summary>
             /// The compile request is made when the class is first touched, ahead of any lookup of
             /// the pointer.

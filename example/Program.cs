@@ -159,19 +159,21 @@ public class game_scene
         return Engine.scene.Count(o => o.GetComponent<fluid_destroy>());
     }
 
+    static string format(Vector3 p) {
+        return FormattableString.Invariant($"{p.x:0.##},{p.y:0.##},{p.z:0.##}");
+    }
+
     public string status() {
-        Vector3 p = player.transform.position;
         string menus = string.Join(",", new[] { events.title_menu, events.title_save_menu, events.player_stats, events.pause_menu }
             .Where(m => m.activeSelf).Select(m => m.name));
-        return FormattableString.Invariant($"frame {Engine.frame_count} cam={(events.player_cam.enabled ? "player" : "menu")} menus={menus} menu={events.in_menu} paused={events.in_pause_menu} pos={p.x:0.##},{p.y:0.##},{p.z:0.##} speed={player.speed} {health_text.text} cubes={player.cubes_collected} magic={player.magic_collected} held={(pickup.held_object ? pickup.held_object.name : "none")} enemy={(enemy ? enemy.health.ToString() : "gone")} valve={valve.rate:0.##} particles={particles()} drops={drops()} fps={fps_text.text}");
+        return FormattableString.Invariant($"frame {Engine.frame_count} cam={(events.player_cam.enabled ? "player" : "menu")} menus={menus} menu={events.in_menu} paused={events.in_pause_menu} pos={format(player.transform.position)} speed={player.speed} {health_text.text} cubes={player.cubes_collected} magic={player.magic_collected} held={(pickup.held_object ? pickup.held_object.name : "none")} enemy={(enemy ? enemy.health.ToString() : "gone")} valve={valve.rate:0.##} particles={particles()} drops={drops()} fps={fps_text.text}");
     }
 
     public static void Main() {
         game_scene scene = new game_scene();
         Console.WriteLine("save folder " + Application.persistentDataPath);
         foreach (GameObject o in Engine.scene) {
-            Vector3 p = o.transform.position;
-            Console.WriteLine(FormattableString.Invariant($"{o.name} tag={o.tag} pos={p.x:0.##},{p.y:0.##},{p.z:0.##}"));
+            Console.WriteLine($"{o.name} tag={o.tag} pos={format(o.transform.position)}");
         }
         string line;
         while ((line = Console.ReadLine()) != null) {

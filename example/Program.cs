@@ -22,7 +22,7 @@ public class game_scene
     public pickup_putdown pickup;
     public valve_mono_component valve;
     public enemy_health enemy;
-    public GameObject box, crate, cube, magic, water, water_emitter, fluid_prefab;
+    public GameObject box, crate, cube, magic, water_emitter;
     public TextMeshProUGUI fps_text, health_text, particles_text;
     public Slider slider;
     public ui_input ui;
@@ -83,7 +83,7 @@ public class game_scene
         slider = valve.slider = make("sensitivity_slider").AddComponent<Slider>();
         slider.value = 1;
 
-        water = make("water", new Vector3(9, 1, 4));
+        GameObject water = make("water", new Vector3(9, 1, 4));
         water.layer = LayerMask.NameToLayer("drown");
         solid(water, new Vector3(1, 2, 2)).isTrigger = true;
 
@@ -93,7 +93,7 @@ public class game_scene
         solid(crate).gameObject.AddComponent<Rigidbody>().drag = 1;
 
         // Fluid particles as entities, as many each second as the valve's rate.
-        fluid_prefab = prefab("fluid");
+        GameObject fluid_prefab = prefab("fluid");
         fluid_prefab.AddComponent<timer_componentAuthoring>().time_remaining = 3;
         fluid_emitter_dots dots = make("fluid_emitter", new Vector3(0, 5, 20)).AddComponent<fluid_emitter_dots>();
         dots.fluid_prefab = fluid_prefab;

@@ -49,7 +49,8 @@ namespace UnityEngine
         public void Move(Vector3 motion)
         {
             if (!enabled) return;
-            var triggers_before = Physics.colliders().Where(c => c.isTrigger && c.overlaps(this)).ToList();
+            List<Collider> triggers() => Physics.colliders().Where(c => c.isTrigger && c.overlaps(this)).ToList();
+            var triggers_before = triggers();
             for (int i = 0; i < 3; i++) {
                 if (motion[i] == 0) continue;
                 float sign = Math.Sign(motion[i]), allowed = Math.Abs(motion[i]);
@@ -66,7 +67,7 @@ namespace UnityEngine
                     gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = hit.collider });
                 }
             }
-            foreach (var trigger in Physics.colliders().Where(c => c.isTrigger && c.overlaps(this) && !triggers_before.Contains(c)).ToList()) {
+            foreach (var trigger in triggers().Except(triggers_before)) {
                 gameObject.SendMessage("OnTriggerEnter", trigger);
             }
         }
@@ -122,7 +123,7 @@ namespace UnityEngine
     public static class Physics
     {
         internal static IEnumerable<Collider> colliders() =>
-            Engine.scene.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+            Engine.live<Collider>().Where(c => c.enabled).ToList();
 
         // The nearest solid collider that the ray enters within maxDistance; one that the ray
         // starts inside is passed over.

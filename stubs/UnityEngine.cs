@@ -152,8 +152,10 @@ namespace UnityEngine
         public static float step = 0.1f;
         public static int frame_count;
 
-        static List<MonoBehaviour> behaviours() =>
-            scene.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
+        // The components of type T on the active objects of the scene.
+        internal static List<T> live<T>() => scene.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<T>()).ToList();
+
+        static List<MonoBehaviour> behaviours() => live<MonoBehaviour>().Where(b => b.enabled).ToList();
 
         public static void frame()
         {
@@ -172,7 +174,7 @@ namespace UnityEngine
             foreach (var behaviour in behaviours()) {
                 if (behaviour && behaviour.gameObject.activeSelf && behaviour.enabled) behaviour.call("Update");
             }
-            foreach (var body in scene.Where(o => o.activeSelf).SelectMany(o => o.components.OfType<Rigidbody>()).ToList()) {
+            foreach (var body in live<Rigidbody>()) {
                 body.move(step);
             }
             Unity.Entities.World.DefaultGameObjectInjectionWorld.Update();

@@ -27,6 +27,11 @@ public class test_shader_runner : MonoBehaviour
     {
         
     }
+
+    void OnDestroy()
+    {
+        rtexture.Release();
+    }
 }
 
 

@@ -166,7 +166,7 @@ public class event_manager : MonoBehaviour
 
     public void load_save() {
         if (File.Exists(Application.persistentDataPath + "/save_data.dat")) {
-            FileStream save_file = File.Open(Application.persistentDataPath + "/save_data.dat", FileMode.Open);
+            using FileStream save_file = File.Open(Application.persistentDataPath + "/save_data.dat", FileMode.Open);
             save_data data = read_save_data(save_file);
             save_file.Close();
 

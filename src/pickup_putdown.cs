@@ -49,8 +49,9 @@ public class pickup_putdown : MonoBehaviour
         // The 0.1 gap stops constant small forces once the object has reached the hold point.
         if (Vector3.Distance(held_object.transform.position, hold_parent.position) > 0.1f) {
                 Vector3 move_direction = (hold_parent.position - held_object.transform.position);
-                // Force grows with distance, e.g. 2 units off at move_force 250 gives 500.
-                held_object.GetComponent<Rigidbody>().AddForce(move_direction * move_force);
+                // Force grows with distance, e.g. 2 units off at move_force 250 gives 500; given as
+                // the impulse of this frame's share of it, so the pull does not grow with frame rate.
+                held_object.GetComponent<Rigidbody>().AddForce(move_direction * move_force * Time.deltaTime, ForceMode.Impulse);
         }
     }
 

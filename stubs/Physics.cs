@@ -108,10 +108,11 @@ namespace UnityEngine
         public float drag, angularDrag = 0.05f, mass = 1;
         public Vector3 velocity;
 
-        public void AddForce(Vector3 force) => velocity += force / mass * Time.deltaTime;
+        // A force acts over the next physics step, added up over the frames rendered before it.
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
+            velocity += force / mass * (mode == ForceMode.Impulse ? 1 : Time.fixedDeltaTime);
 
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) =>
-            velocity += force / mass * (mode == ForceMode.Impulse ? 1 : Time.deltaTime);
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
 
         internal void move(float seconds)
         {

@@ -37,6 +37,7 @@ namespace UnityEngine
         {
             if (obj is GameObject go && Engine.scene.Contains(go)) {
                 if (go.activeSelf) go.SendMessage("OnDisable");
+                go.SendMessage("OnDestroy");
                 Engine.scene.Remove(go);
                 foreach (var component in go.components) component.destroyed = true;
             }
@@ -150,6 +151,8 @@ namespace UnityEngine
     {
         public static List<GameObject> scene = new List<GameObject>();
         public static float step = 0.1f;
+        // Rendered frames to a physics step: more than 1 renders faster than physics steps.
+        public static int frames_per_physics_step = 1;
         public static int frame_count;
 
         // The components of type T on the active objects of the scene.
@@ -174,21 +177,29 @@ namespace UnityEngine
             foreach (var behaviour in behaviours()) {
                 if (behaviour && behaviour.gameObject.activeSelf && behaviour.enabled) behaviour.call("Update");
             }
-            foreach (var body in live<Rigidbody>()) {
-                body.move(step);
+            Time.fixedDeltaTime = step * frames_per_physics_step;
+            if (frame_count % frames_per_physics_step == 0) {
+                foreach (var body in live<Rigidbody>()) {
+                    body.move(Time.fixedDeltaTime);
+                }
             }
             Unity.Entities.World.DefaultGameObjectInjectionWorld.Update();
         }
 
         public static void quit()
         {
-            foreach (var behaviour in behaviours()) behaviour.call("OnDisable");
+            foreach (var behaviour in behaviours()) {
+                behaviour.call("OnDisable");
+                behaviour.call("OnDestroy");
+            }
         }
 
         public static void reset()
         {
             scene.Clear();
             frame_count = 0;
+            step = 0.1f;
+            frames_per_physics_step = 1;
             // Twice, so that nothing counts as held in the frame before either.
             Input.set(new string[0], new Dictionary<string, float>());
             Input.set(new string[0], new Dictionary<string, float>());
@@ -198,7 +209,7 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time, deltaTime, unscaledDeltaTime;
+        public static float time, deltaTime, unscaledDeltaTime, fixedDeltaTime;
         public static double unscaledTimeAsDouble;
     }
 
@@ -353,6 +364,7 @@ namespace UnityEngine
         public bool enableRandomWrite;
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
         public bool Create() => true;
+        public void Release() => Debug.Log($"RenderTexture.Release {width}x{height}");
     }
 
     // There is no GPU here: the shader logs what it is given.

@@ -96,6 +96,18 @@ public class gameplay_tests : game_test
     }
 
     [Fact]
+    public void the_pull_on_a_held_box_does_not_grow_with_the_frame_rate() {
+        run("B");
+        Vector3 one_frame_a_step = scene.box.GetComponent<Rigidbody>().velocity;
+        scene = new game_scene();
+        new_game();
+        Engine.step = 0.05f;
+        Engine.frames_per_physics_step = 2;
+        run("B", "");
+        Assert.True(Vector3.Distance(one_frame_a_step, scene.box.GetComponent<Rigidbody>().velocity) < 0.001f);
+    }
+
+    [Fact]
     public void object_without_rigidbody_is_not_picked_up() {
         scene.box.components.Remove(scene.box.GetComponent<Rigidbody>());
         Assert.Contains("held=none ", run("B"));

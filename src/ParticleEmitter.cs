@@ -49,7 +49,7 @@ public class fluid_emitter : MonoBehaviour
     private void create_particle() {
         // Offsets each particle by 0 to 1 on every axis from the emitter and parents it to the
         // emitter.
-        GameObject instance = Instantiate(water_prefab, new Vector3(transform.position.x + UnityEngine.Random.value, transform.position.y + UnityEngine.Random.value, transform.position.z + UnityEngine.Random.value), transform.rotation, transform);
+        Instantiate(water_prefab, new Vector3(transform.position.x + UnityEngine.Random.value, transform.position.y + UnityEngine.Random.value, transform.position.z + UnityEngine.Random.value), transform.rotation, transform);
         saved_time = Time.unscaledTimeAsDouble;
     }
 }
